@@ -34,6 +34,7 @@ namespace MongoDbSchool
         {
             var client = new MongoClient("mongodb://localhost:27017");
             IMongoDatabase database = client.GetDatabase("school");
+            database.GetCollection<Student>("student").InsertMany(GetStudents());
             var collection = database.GetCollection<BsonDocument>("student");
             var filterBuilder = Builders<BsonDocument>.Filter;
             var filter = filterBuilder.Eq("FirstName", "Marko");

@@ -33,6 +33,7 @@ namespace Vjezba_01
             MongoClient dbClient = new MongoClient("mongodb://localhost:27017");
             var database = dbClient.GetDatabase("school");
             IMongoCollection<Student> collection = database.GetCollection<Student>("student");
+            collection.InsertMany(GetStudents());
             #region Update(Set)
             var update = Builders<Student>.Update.Set(x => x.FirstName, "Ante")
                 .Set(x => x.Age, 55);
