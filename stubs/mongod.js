@@ -68,14 +68,14 @@ function handle(socket, msg) {
   let c, at = 20;
   const sequences = {};
   while (at < end) { // sections: kind 0 is the command, kind 1 a sequence of documents
+    const stop = at + 1 + msg.readInt32LE(at + 1);
     if (msg[at] === 0) {
-      c = BSON.deserialize(msg.subarray(at + 1, at + 1 + msg.readInt32LE(at + 1)));
-      at += 1 + msg.readInt32LE(at + 1);
-      continue;
+      c = BSON.deserialize(msg.subarray(at + 1, stop));
+    } else {
+      const nameEnd = msg.indexOf(0, at + 5);
+      const docs = (sequences[msg.toString("utf8", at + 5, nameEnd)] = []);
+      for (let d = nameEnd + 1; d < stop; d += msg.readInt32LE(d)) docs.push(BSON.deserialize(msg.subarray(d, d + msg.readInt32LE(d))));
     }
-    const stop = at + 1 + msg.readInt32LE(at + 1), nameEnd = msg.indexOf(0, at + 5);
-    const docs = (sequences[msg.toString("utf8", at + 5, nameEnd)] = []);
-    for (let d = nameEnd + 1; d < stop; d += msg.readInt32LE(d)) docs.push(BSON.deserialize(msg.subarray(d, d + msg.readInt32LE(d))));
     at = stop;
   }
   const body = BSON.serialize(answer(Object.assign(c, sequences)));

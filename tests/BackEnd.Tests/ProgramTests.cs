@@ -1,6 +1,7 @@
 using MongoDB.Bson;
 using MongoDB.Driver;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -38,7 +39,7 @@ namespace BackEnd.Tests
             process.StandardOutput.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(30)).Result ?? throw new InvalidOperationException("the process ended");
 
         // Runs a program as a user does and sends Enter once all the expected text has been printed.
-        private static string Run(string program, params string[] expected)
+        private static void Run(string program, params string[] expected)
         {
             using var process = Start("dotnet", program + ".dll", AppContext.BaseDirectory);
             var output = "";
@@ -48,12 +49,11 @@ namespace BackEnd.Tests
             }
             process.StandardInput.WriteLine();
             Assert.True(process.WaitForExit(30000));
-            return output;
         }
 
-        private static BsonDocument[] Stored(string database, string collection) =>
+        private static List<BsonDocument> Stored(string database, string collection) =>
             new MongoClient("mongodb://localhost:27017").GetDatabase(database).GetCollection<BsonDocument>(collection)
-                .Find(FilterDefinition<BsonDocument>.Empty).ToList().ToArray();
+                .Find(FilterDefinition<BsonDocument>.Empty).ToList();
 
         private static string[] Students() =>
             Stored("school", "student").Select(s => $"{s["FirstName"]} {s["LastName"]} {s["Age"]}").ToArray();
