@@ -1,7 +1,6 @@
 using MongoDB.Bson;
 using MongoDB.Driver;
 using System;
-using System.Linq;
 
 namespace MongoDbTest
 {
@@ -24,8 +23,6 @@ namespace MongoDbTest
             var docs = collection.Find(filter).ToList();
             foreach (var document in docs)
             {
-                var elements = document.Elements.ToList();
-
                 Console.WriteLine("{0}", document.ToString());
             }
         }
