@@ -44,17 +44,17 @@ namespace MongoDbSchool
             {
                 Console.WriteLine("{0}", item.ToString());
             }
-            var collection2 = database.GetCollection<Student>("student");
-            var result2 = collection2.Find(x => x.FirstName == "Marko").ToList();
-            foreach (var item in result2)
+            var studentCollection = database.GetCollection<Student>("student");
+            var students = studentCollection.Find(x => x.FirstName == "Marko").ToList();
+            foreach (var item in students)
             {
                 Console.WriteLine("{0} {1}",item.FirstName,item.LastName);
             }
-            collection2.Find(x => x.FirstName == "Marko").ForEachAsync(x => Console.WriteLine("{0} {1}",x.FirstName,x.Age));
+            studentCollection.Find(x => x.FirstName == "Marko").ForEachAsync(x => Console.WriteLine("{0} {1}",x.FirstName,x.Age));
             var update = Builders<Student>.Update
                 .Set(x => x.FirstName, "Ante")
                 .Set(x => x.Age, 55);
-            var resultStudent = collection2.FindOneAndUpdate(x => x.FirstName == "Ivo", update);
+            var resultStudent = studentCollection.FindOneAndUpdate(x => x.FirstName == "Ivo", update);
 
             Console.ReadLine();
 
